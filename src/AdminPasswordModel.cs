@@ -26,8 +26,19 @@ namespace MelviVex.Server
 
     public System.Windows.MessageBoxResult Result { get; private set; }
 
+    public AdminPasswordModel()
+    {
+      OK = new Command(x => OnOK());
+    }
+
     private void OnOK()
     {
+      if (!Validator.Default.Validate(this).IsValid)
+        return;
+
+      MelviVex.Application.Tables.Accounts.Create(Password);
+      Result = System.Windows.MessageBoxResult.OK;
+      TryClose?.Invoke();
     }
 
     public class Validator : AbstractValidator<AdminPasswordModel>

@@ -1,6 +1,8 @@
 using FluentValidation;
 using Octa.Silver;
+using MelviVex.Server.Properties;
 using System;
+using System.Diagnostics;
 
 namespace MelviVex.Server
 {
@@ -24,12 +26,26 @@ namespace MelviVex.Server
     /// </summary>
     public System.Windows.MessageBoxResult Result { get; private set; }
 
+    public DataStoreConfigModel()
+    {
+      ShowLocation = new Command(x => OnShowLocation());
+      OK = new Command(x => OnOK());
+    }
+
     private void OnShowLocation()
     {
+      Process.Start(new ProcessStartInfo(Location) { UseShellExecute = true });
     }
 
     private void OnOK()
     {
+      if (!Validator.Default.Validate(this).IsValid)
+        return;
+
+      Settings.Default.DataStore = Location;
+      Settings.Default.Save();
+      Result = System.Windows.MessageBoxResult.OK;
+      TryClose?.Invoke();
     }
 
     public class Validator : AbstractValidator<DataStoreConfigModel>
@@ -59,8 +75,20 @@ namespace MelviVex.Server
 
     public System.Windows.MessageBoxResult Result { get; private set; }
 
+    public PortConfigModel()
+    {
+      OK = new Command(x => OnOK());
+    }
+
     private void OnOK()
     {
+      if (!Validator.Default.Validate(this).IsValid)
+        return;
+
+      Settings.Default.ListenPort = Port.Value;
+      Settings.Default.Save();
+      Result = System.Windows.MessageBoxResult.OK;
+      TryClose?.Invoke();
     }
 
     public class Validator : AbstractValidator<PortConfigModel>

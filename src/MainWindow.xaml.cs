@@ -1,7 +1,6 @@
 using Fenbenix;
 using Fenbenix.Certificates;
 using Fenbenix.Crypto;
-using Fenbenix.Exceptions;
 using Fenbenix.Helpers;
 using Fenbenix.Logging;
 using Fenbenix.Registration;
@@ -9,7 +8,6 @@ using Fenbenix.Registration.GetSubscription;
 using Fenbenix.Silver;
 using MelviVex;
 using MelviVex.Server;
-using MelviVex.Settings;
 using MelviVex.Sheets;
 using System;
 using System.Diagnostics;
@@ -62,6 +60,7 @@ namespace MelviVex.Server
         async void Startup(object sender, RoutedEventArgs e)
         {
             MelviVex.Application.Initialize(chainType: DataLayer.LWallet.ChainType.Mainnet);
+            mLogTimer = new DispatcherTimer(TimeSpan.FromSeconds(1), DispatcherPriority.Background, WriteLog, Dispatcher);
 
             mViewSet = new ViewSet<ContentControl>
             {
@@ -123,10 +122,24 @@ namespace MelviVex.Server
             Debug.WriteLine($"{MemoryCache.GetSize() / 1024} KiB");
         }
 
+        void OnViewTransition(object view)
+        {
+            mViewSet.Show(x => x.Content = view);
+            mViewSetText.Show(x => x.Text = (view as Octa.Silver.IHaveTitle)?.Title ?? Title);
+        }
+
         #region Log
 
         void WriteLog(object sender, EventArgs args)
         {
+            if (LogTextBox.Visibility != Visibility.Visible)
+                return;
+
+            foreach (var entry in AppLog.Default.Read((int)LogLevelSlider.Value))
+                LogTextBox.AppendText(entry + Environment.NewLine);
+
+            if (AutoScrollCheckBox.IsChecked == true)
+                LogTextBox.ScrollToEnd();
         }
 
         #endregion Log
@@ -302,7 +315,7 @@ namespace MelviVex.Server
 
         private void UpdateButton_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(mUpdateUrl);
+            Process.Start(new ProcessStartInfo(mUpdateUrl) { UseShellExecute = true });
         }
 
         private void UpdateLogView(bool show, bool resetLogLevel = true)

@@ -89,7 +89,17 @@ namespace MelviVex.Server
         await context.Request.InputStream.CopyToAsync(body);
 
         var request = new SwiftRequest { Method = context.Request.HttpMethod, Path = context.Request.Url.AbsolutePath, Body = body.ToArray() };
-        var response = await handler.Process(request);
+        SwiftResponse response;
+
+        try
+        {
+          response = await handler.Process(request);
+        }
+        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+        {
+          response = new SwiftResponse(500);
+        }
+
         Log.Info($"{request.Method} {request.Path} {response.Status}");
 
         context.Response.StatusCode = response.Status;

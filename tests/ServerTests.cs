@@ -26,13 +26,15 @@ namespace MelviVex.Server.Tests
     }
 
     [Fact]
-    public async Task RefusesOtherMethods()
+    public async Task RefusalsAndFailuresLeaveTheServerRunning()
     {
       HttpServer.Start();
-      var http = new HttpClient();
+      var http = new HttpClient { BaseAddress = new System.Uri($"http://localhost:{Settings.Default.ListenPort}") };
 
-      var response = await http.PostAsync($"http://localhost:{Settings.Default.ListenPort}/box/two", new StringContent("x"));
-      Assert.Equal(HttpStatusCode.MethodNotAllowed, response.StatusCode);
+      Assert.Equal(HttpStatusCode.MethodNotAllowed, (await http.PostAsync("/box/two", new StringContent("x"))).StatusCode);
+      Assert.Equal(HttpStatusCode.Created, (await http.PutAsync("/crate/file", new StringContent("x"))).StatusCode);
+      Assert.Equal(HttpStatusCode.InternalServerError, (await http.PutAsync("/crate/file/inner", new StringContent("y"))).StatusCode);
+      Assert.Equal("x", await http.GetStringAsync("/crate/file"));
     }
   }
 }

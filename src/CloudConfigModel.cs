@@ -1,6 +1,6 @@
 using FluentValidation;
-using Octa.Silver;
 using MelviVex.Server.Properties;
+using Octa.Silver;
 using System;
 using System.Diagnostics;
 

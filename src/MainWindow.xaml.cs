@@ -95,7 +95,7 @@ namespace MelviVex.Server
                 .UseRule(Model.View.Fields.Password.Value, new ViewModelRule(x => rules.PassLength8));
 
             Model.View.SetActive<LockoutView>();
-            Model.Lockout.State = De.Unlock;
+            Model.Lockout.State = LockoutState.Unlock;
             Model.Lockout.TitleCase = CaseType.Lower;
 
             switch (Browser.ExecutionStartedFrom)

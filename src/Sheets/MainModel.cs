@@ -123,7 +123,7 @@ namespace MelviVex.Sheets
     }
   }
 
-  public enum De
+  public enum LockoutState
   {
     Unlock = 0,
   }
@@ -135,7 +135,7 @@ namespace MelviVex.Sheets
 
   public class LockoutModel
   {
-    public De State { get; set; }
+    public LockoutState State { get; set; }
 
     public CaseType TitleCase { get; set; }
 

@@ -182,7 +182,7 @@ namespace MelviVex.Server
                 var count = CaptionRightStackPanel.Children.Count;
                 for (var i = 0; i < count; i++)
                 {
-                    var content = (UIElement)CaptionRightStackPanel.Children[i];
+                    var content = CaptionRightStackPanel.Children[i];
                     if (content is Button && content != CloseButton)
                         content.Visibility = Visibility.Collapsed;
                 }
@@ -192,7 +192,7 @@ namespace MelviVex.Server
                 var count = CaptionRightStackPanel.Children.Count;
                 for (var i = 0; i < count; i++)
                 {
-                    var content = (UIElement)CaptionRightStackPanel.Children[i];
+                    var content = CaptionRightStackPanel.Children[i];
                     if (content is Button)
                         content.Visibility = Visibility.Visible;
                 }

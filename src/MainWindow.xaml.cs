@@ -6,21 +6,12 @@ using Fenbenix.Logging;
 using Fenbenix.Registration;
 using Fenbenix.Registration.GetSubscription;
 using Fenbenix.Silver;
-using MelviVex;
-using MelviVex.Server;
 using MelviVex.Sheets;
 using System;
 using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Net.Sockets;
-using System.Runtime;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Interop;
-using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
 namespace MelviVex.Server

@@ -1,5 +1,3 @@
-using MelviVex.Engine;
-
 namespace MelviVex.Server
 {
   public enum Brand
